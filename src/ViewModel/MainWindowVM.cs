@@ -139,7 +139,7 @@ namespace dlytmusic.ViewModel
         {
 
              // At most one download runs at a time, so any busy item blocks starting another.
-             // Otherwise the first item in list order with priority "1" and state normal starts,
+             // Otherwise the first item in list order with priority "1" and state Waiting starts,
              // then "2", then "3". An item with any other priority text is never started.
              foreach ( DLitem dli in dlitems)
             {
@@ -152,7 +152,7 @@ namespace dlytmusic.ViewModel
 
             foreach (DLitem dli in dlitems)
             {
-                if (dli.Prioridade == "1" && dli.State == DLState.normal)
+                if (dli.Prioridade == "1" && dli.State == DownloadState.Waiting)
                 {
                     dli.startDLOperation();
                     return;
@@ -162,7 +162,7 @@ namespace dlytmusic.ViewModel
 
             foreach (DLitem dli in dlitems)
             {
-                if (dli.Prioridade == "2" && ((DLitem)dli).State == DLState.normal)
+                if (dli.Prioridade == "2" && ((DLitem)dli).State == DownloadState.Waiting)
                 {
                     dli.startDLOperation();
                     return;
@@ -172,7 +172,7 @@ namespace dlytmusic.ViewModel
 
             foreach (DLitem dli in dlitems)
             {
-                if (dli.Prioridade == "3" && dli.State == DLState.normal)
+                if (dli.Prioridade == "3" && dli.State == DownloadState.Waiting)
                 {
                     dli.startDLOperation();
                     return;
