@@ -7,6 +7,7 @@ using System.IO;
 using System.Reflection;
 using System.Net;
 using System.Text;
+using System.Globalization;
 using System.Threading;
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -231,14 +232,13 @@ namespace dlytmusic.ViewModel
 										bcw.ReportProgress (0, s1);
 										break;
 									case "[download]":
-										// Drops the last three characters, assuming one decimal
-										// place: "45.3%" gives 45, "100.0%" gives 100. A parse
-										// failure reports 0.
+										// Drops the "%" and the decimals: "45.3%" gives 45, "100%"
+										// gives 100. A parse failure reports 0.
 										if (s2 [s2.Length - 1] == '%') {
-											var str2 = s2.Substring (0, s2.Length - 3);
+											var str2 = s2.Substring (0, s2.Length - 1);
 											var prog = 0;
 											try {
-												prog = int.Parse (str2);
+												prog = (int) double.Parse (str2, CultureInfo.InvariantCulture);
 												} catch (Exception) {
 												Dbug.wline ("Could not read int");
 												}
