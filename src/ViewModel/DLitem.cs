@@ -333,17 +333,17 @@ namespace dlytmusic.ViewModel
 							wc.DownloadDataCompleted += new DownloadDataCompletedEventHandler ((complsender, ddea) => {
 								try {
 									reply = Encoding.UTF8.GetString (ddea.Result);
-									gotreply = true;
 									} catch (Exception ex) {
 									Dbug.wline ("EXCEPT->findTitle: Requested {0}\n\tand got exception {1} {2} {3}", requestURL, ex.GetType (), ex.Message, ex.StackTrace);
 									}
+								gotreply = true;
 								}
 							);
 							Dbug.wline ("Will request {0}", requestURL);
 							wc.DownloadDataWithEvents (requestURL);
-							// Waits at most 10 × 100 ms = 1 s. A slower reply leaves reply empty,
-							// and the title becomes "".
-							for (int i = 0; i < 10 && ! gotreply; i++)
+							// Waits until the request ends, at most 600 × 100 ms = 60 s, the
+							// client's timeout. A failed request leaves reply empty.
+							for (int i = 0; i < 600 && ! gotreply; i++)
 								Thread.Sleep (100);
 							}
 						} catch (Exception ex) {
