@@ -306,8 +306,15 @@ namespace dlytmusic.ViewModel
 						if (this.Result == null)
 							this.askErrUpdateYoutube_dl ();
 						}
-					else
+					else {
+						// A failed download ends as Done with no Result, so it no longer blocks the queue,
+						// and its Open folder button offers the youtube-dl update.
+						if (a.Error != null) {
+							this.State = DownloadState.Done;
+							this.RaisePropertyChanged ("State");
+							}
 						this.DownloadEndsEvt (this, new DownloadEndsEventArgs () { wascanceled = a.Cancelled, waserror = a.Error != null });
+						}
 					this.pbIndeterminate = false;
 					this.RaisePropertyChanged ("pbIndeterminate");
 					}
