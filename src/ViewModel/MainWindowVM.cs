@@ -162,7 +162,7 @@ namespace dlytmusic.ViewModel
 
             foreach (DLitem dli in dlitems)
             {
-                if (dli.Prioridade == "2" && ((DLitem)dli).State == DownloadState.Waiting)
+                if (dli.Prioridade == "2" && dli.State == DownloadState.Waiting)
                 {
                     dli.startDLOperation();
                     return;
