@@ -307,8 +307,8 @@ namespace dlytmusic.ViewModel
 							this.askErrUpdateYoutube_dl ();
 						}
 					else {
-						// A failed download ends as Done with no Result, so it no longer blocks the queue,
-						// and its Open folder button offers the youtube-dl update.
+						// A failed download ends as Done with no Result, so it no longer blocks the
+						// queue, and its Open folder button offers the youtube-dl update.
 						if (a.Error != null) {
 							this.State = DownloadState.Done;
 							this.RaisePropertyChanged ("State");
